@@ -178,6 +178,7 @@ namespace GarsaLix
                 else InsertBlocks(asc, text.Baseline);
             }
             CreateGroup(groupName, false);
+            BlocksIds = new ObjectIdCollection();
         }
 
         private static string GetBlockName(int ascii)
