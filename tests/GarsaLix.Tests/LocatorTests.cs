@@ -9,22 +9,20 @@ namespace GarsaLix.Tests
     public class LocatorTests
     {
         /// <summary>
-        /// Writes an empty assembly of that name into a new folder, where the runtime doesn't look.
+        /// Writes an empty assembly of that name into the folder.
         /// </summary>
-        internal static string Folder(string assemblyName)
+        internal static void WriteAssembly(string folder, string assemblyName)
         {
-            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
             AssemblyBuilder assembly = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName(assemblyName), AssemblyBuilderAccess.Save, folder);
             assembly.DefineDynamicModule(assemblyName, assemblyName + ".dll");
             assembly.Save(assemblyName + ".dll");
-            return folder;
         }
 
         [Fact]
         public void Locator_ResolvesAnAssemblyFromTheFolderItWasInstalledOn()
         {
-            string folder = Folder("LocatorProbe");
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"))).FullName;
+            WriteAssembly(folder, "LocatorProbe");
             Assert.Throws<FileNotFoundException>(() => Assembly.Load("LocatorProbe, Version=0.0.0.0"));
 
             new Locator().InstallLocator(folder);
