@@ -47,10 +47,11 @@ namespace GarsaLix.Example
             string line;
             while ((line = CommandLine.ReadLine()) != null)
             {
-                if (line.Trim().Length == 0) continue;
-                if (!commands.TryGetValue(line.Trim(), out MethodInfo method))
+                string name = line.Trim();
+                if (name.Length == 0) continue;
+                if (!commands.TryGetValue(name, out MethodInfo method))
                 {
-                    Console.WriteLine("Unknown command \"" + line.Trim() + "\".");
+                    Console.WriteLine("Unknown command \"" + name + "\".");
                     continue;
                 }
                 try
