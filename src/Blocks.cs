@@ -60,11 +60,12 @@ namespace GarsaLix
             var ed = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor;
             teste.StatusBarBalloon2lines("Inserir Texto", "Seleccione o ponto onde deseja inserir o texto");
             PromptPointResult pr = ed.GetPoint("\nSeleccione o ponto onde deseja inserir o texto");
+            teste.CloseBarBalloon();
             if (pr.Status == PromptStatus.OK)
             {
-				teste.CloseBarBalloon();
                 TextPoint = pr.Value;
             }
+            else return;
             string groupName = string.Empty;
             foreach (ProjectClass.TextInfo item in text.TextInfo)
             {
@@ -125,9 +126,10 @@ namespace GarsaLix
                     transaction.Commit();
                     transaction.Dispose();
                 }
-                catch
+                catch (System.Exception ex)
                 {
                     transaction.Abort();
+                    documento.Editor.WriteMessage("\nError creating the group " + groupName + ": " + ex.Message);
                 }
             }
         }
@@ -211,6 +213,11 @@ namespace GarsaLix
                 BlockTable acBlkTbl;
                 acBlkTbl = acCurDb.BlockTableId.
                                GetObject(OpenMode.ForRead) as BlockTable;
+                if (!acBlkTbl.Has(blockName))
+                {
+                    documento.Editor.WriteMessage("\nNo block " + blockName + " for the character " + (char)ascii);
+                    return;
+                }
                 // Open the Block definition for read
                 BlockTableRecord acBlkTblRec;
                 acBlkTblRec = acBlkTbl[blockName].
@@ -276,12 +283,14 @@ namespace GarsaLix
                         Entity ide = (Entity)transaction.GetObject(id, OpenMode.ForRead);
                         if (ide is AttributeDefinition ad)
                         {
-                            atr = new AttributeReference();
-                            atr.SetAttributeFromBlock(ad, acBlkRef.BlockTransform);
-                            if (atr.Tag == "W")
+                            using (atr = new AttributeReference())
                             {
-                                LastWidth = Convert.ToDouble(atr.TextString) * blockScale;
-                                break;
+                                atr.SetAttributeFromBlock(ad, acBlkRef.BlockTransform);
+                                if (atr.Tag == "W")
+                                {
+                                    LastWidth = Convert.ToDouble(atr.TextString) * blockScale;
+                                    break;
+                                }
                             }
                         }
                     }
@@ -384,8 +393,9 @@ namespace GarsaLix
                 }
                 return templatePath;
             }
-            catch
+            catch (System.Exception ex)
             {
+                Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage("\nError extracting " + filename + ": " + ex.Message);
                 return "";
             }
         }

@@ -26,6 +26,7 @@ namespace GarsaLix
         public void InstallLocator(string path)
         {
 			_path = path;
+			AppDomain.CurrentDomain.AssemblyResolve -= AssemblyResolve;
 			AppDomain.CurrentDomain.AssemblyResolve += AssemblyResolve;
         }
 

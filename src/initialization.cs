@@ -55,7 +55,10 @@ namespace GarsaLix
                             p.Start();
                         }
                     }
-                    catch { }
+                    catch (System.Exception ex)
+                    {
+                        MessageBox.Show(ex.Message, "Nova Versão Disponível", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    }
                 }
             }
             //get location of dll

@@ -45,7 +45,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
     public class DocumentCollection
     {
-        public Document MdiActiveDocument { get; } = new Document();
+        public Document MdiActiveDocument { get; set; } = new Document();
         public int Count => 1;
         public event EventHandler<DocumentCollectionEventArgs> DocumentBecameCurrent;
         public event EventHandler<DocumentCollectionEventArgs> DocumentCreated;

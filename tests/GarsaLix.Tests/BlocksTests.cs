@@ -60,6 +60,25 @@ namespace GarsaLix.Tests
             Assert.Empty(Application.StatusBar.TrayItems);
         }
 
+        [Fact]
+        public void InsertText_PassesOverACharacterWithNoGlyphBlockAndInsertsTheRest()
+        {
+            StringWriter output = new StringWriter();
+            Console.SetOut(output);
+
+            List<BlockReference> glyphs = Insert("0,0", "positive", 2, ("AçB", "Baseline"));
+
+            Assert.Equal(new[] { "positive_2_065", "positive_2_066" }, glyphs.Select(g => g.Name));
+            Assert.Contains("positive_2_231", output.ToString());
+        }
+
+        [Fact]
+        public void InsertText_InsertsNothingAndClosesTheBalloonWhenThePointIsCancelled()
+        {
+            Assert.Empty(Insert("", "positive", 2, ("AB", "Baseline")));
+            Assert.Empty(Application.StatusBar.TrayItems);
+        }
+
         [Theory]
         [InlineData("positive", "positive_2_065")]
         [InlineData("negative", "negative_1_065")]

@@ -16,6 +16,19 @@ namespace GarsaLix.Tests
 
             handler.Execute(new RibbonButton { CommandParameter = "showPallete " });
             Assert.Equal("showPallete", CommandLine.ReadLine());
+
+            // With no drawing open, the click sends nothing.
+            Document document = Application.DocumentManager.MdiActiveDocument;
+            Application.DocumentManager.MdiActiveDocument = null;
+            try
+            {
+                handler.Execute(new RibbonButton { CommandParameter = "showPallete " });
+            }
+            finally
+            {
+                Application.DocumentManager.MdiActiveDocument = document;
+            }
+            Assert.Empty(CommandLine.Pending);
         }
     }
 }
