@@ -22,7 +22,7 @@ namespace GarsaLix
         public static int TypeFont;
         public static int LastAscii = 0;
         public static ObjectIdCollection BlocksIds = new ObjectIdCollection();
-        public static ObjectIdCollection BlocksGoupsIds = new ObjectIdCollection();
+        public static ObjectIdCollection BlocksGroupsIds = new ObjectIdCollection();
         public const double Scale = 0.714;
 
         private static void restartVariables()
@@ -39,13 +39,13 @@ namespace GarsaLix
             blockScale = Scale;
             Height = 1;
             BlocksIds = new ObjectIdCollection();
-            BlocksGoupsIds = new ObjectIdCollection();
+            BlocksGroupsIds = new ObjectIdCollection();
         }
 
         public static void insertText(ProjectClass.Text text)
         {
             restartVariables();
-            Height = text.FontHeigth / 100d;
+            Height = text.FontHeight / 100d;
             blockScale = Scale * Height;
             LoadBlocks();
             layersTurnOff("password");
@@ -104,10 +104,10 @@ namespace GarsaLix
                     transaction.AddNewlyCreatedDBObject(grupo1, true);
 
 
-                    if (finalBlock && BlocksGoupsIds.Count > 1)
+                    if (finalBlock && BlocksGroupsIds.Count > 1)
                     {
                         BlockTable bt = (BlockTable)transaction.GetObject(db.BlockTableId, OpenMode.ForRead);
-                        foreach (ObjectId item in BlocksGoupsIds)
+                        foreach (ObjectId item in BlocksGroupsIds)
                         {
                             Group grupo = (Group)transaction.GetObject(item, OpenMode.ForRead);
                             ObjectId[] itens = grupo.GetAllEntityIds();
@@ -120,7 +120,7 @@ namespace GarsaLix
                     else if (!finalBlock && BlocksIds.Count > 0)
                     {
                         grupo1.InsertAt(0, BlocksIds);
-                        BlocksGoupsIds.Add(groupId);
+                        BlocksGroupsIds.Add(groupId);
                     }
 
                     transaction.Commit();
@@ -375,8 +375,8 @@ namespace GarsaLix
 
         private static string ExtractFileFromResource(string filename) // converte um ficheiro de resources num ficheiro dwg no temp do AutoCAD
         {
-			dynamic perferences = Autodesk.AutoCAD.ApplicationServices.Application.Preferences;
-            string templatePath = (string)perferences.Files.TempFilePath // ficheiros temporários
+			dynamic preferences = Autodesk.AutoCAD.ApplicationServices.Application.Preferences;
+            string templatePath = (string)preferences.Files.TempFilePath // ficheiros temporários
                                  + filename + ".DWG";
             try
             {

@@ -15,7 +15,7 @@ namespace IP
     {
         ComboBox typeSignage = new ComboBox { ItemsSource = new[] { "positive", "negative" }, SelectedIndex = 0 };
         ComboBox typeFont = new ComboBox { ItemsSource = new[] { 1, 2, 3 }, SelectedIndex = 0 };
-        TextBox fontHeigth = new TextBox { Text = "100" };
+        TextBox fontHeight = new TextBox { Text = "100" };
         RichTextBox text = new RichTextBox { MinHeight = 150 };
         TextBlock message = new TextBlock();
 
@@ -32,7 +32,7 @@ namespace IP
             foreach (UIElement element in new UIElement[] {
                 new Label { Content = "Tipo de sinalização" }, typeSignage,
                 new Label { Content = "Fonte" }, typeFont,
-                new Label { Content = "Altura da letra" }, fontHeigth,
+                new Label { Content = "Altura da letra" }, fontHeight,
                 new Label { Content = "Texto" }, alignments, text, insert, message })
             {
                 panel.Children.Add(element);
@@ -62,7 +62,7 @@ namespace IP
                 message.Text = "Escreva o texto a inserir.";
                 return;
             }
-            if (!double.TryParse(fontHeigth.Text, NumberStyles.Float, CultureInfo.CurrentCulture, out double height))
+            if (!double.TryParse(fontHeight.Text, NumberStyles.Float, CultureInfo.CurrentCulture, out double height))
             {
                 message.Text = "A altura da letra não é um número.";
                 return;
@@ -72,7 +72,7 @@ namespace IP
             {
                 TypeSignage = (string)typeSignage.SelectedItem,
                 TypeFont = (int)typeFont.SelectedItem,
-                FontHeigth = height,
+                FontHeight = height,
                 TextInfo = runs
             });
         }

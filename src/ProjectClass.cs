@@ -16,7 +16,7 @@ namespace GarsaLix
     {
         public string TypeSignage { get; set; }
         public int TypeFont { get; set; }
-        public double FontHeigth { get; set; }
+        public double FontHeight { get; set; }
         /// <summary>
         /// Each entry pairs one text line with its baseline. The list stays null until it is
         /// assigned.

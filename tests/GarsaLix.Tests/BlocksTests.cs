@@ -24,7 +24,7 @@ namespace GarsaLix.Tests
             {
                 TypeSignage = signage,
                 TypeFont = font,
-                FontHeigth = 100,
+                FontHeight = 100,
                 TextInfo = runs.Select(run => new ProjectClass.TextInfo { Text = run.Text, Baseline = run.Baseline }).ToList()
             });
             return modelSpace.Skip(before).Select(id => (BlockReference)id.GetObject(OpenMode.ForRead)).ToList();
