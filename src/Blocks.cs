@@ -56,11 +56,11 @@ namespace GarsaLix
             TypeSignage = text.TypeSignage;
             TypeFont = text.TypeFont ;
 
-            Balloon teste = new Balloon();
+            Balloon balloon = new Balloon();
             var ed = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor;
-            teste.StatusBarBalloon2lines("Inserir Texto", "Seleccione o ponto onde deseja inserir o texto");
+            balloon.StatusBarBalloon2lines("Inserir Texto", "Seleccione o ponto onde deseja inserir o texto");
             PromptPointResult pr = ed.GetPoint("\nSeleccione o ponto onde deseja inserir o texto");
-            teste.CloseBarBalloon();
+            balloon.CloseBarBalloon();
             if (pr.Status == PromptStatus.OK)
             {
                 TextPoint = pr.Value;
@@ -96,12 +96,12 @@ namespace GarsaLix
 
                     string groupFinalName = groupName + "_" + Guid.NewGuid().ToString("N");
 
-                    Group grupo1 = new Group(groupFinalName, true);
-                    grupo1.Description = groupName;
+                    Group newGroup = new Group(groupFinalName, true);
+                    newGroup.Description = groupName;
 
                     groupsDictionary.UpgradeOpen();
-                    var groupId = groupsDictionary.SetAt(groupFinalName, grupo1);
-                    transaction.AddNewlyCreatedDBObject(grupo1, true);
+                    var groupId = groupsDictionary.SetAt(groupFinalName, newGroup);
+                    transaction.AddNewlyCreatedDBObject(newGroup, true);
 
 
                     if (finalBlock && BlocksGroupsIds.Count > 1)
@@ -113,13 +113,13 @@ namespace GarsaLix
                             ObjectId[] itens = grupo.GetAllEntityIds();
                             for (int i = 0; i < itens.Length; i++)
                             {
-                                grupo1.Append(itens[i]);
+                                newGroup.Append(itens[i]);
                             }
                         }
                     }
                     else if (!finalBlock && BlocksIds.Count > 0)
                     {
-                        grupo1.InsertAt(0, BlocksIds);
+                        newGroup.InsertAt(0, BlocksIds);
                         BlocksGroupsIds.Add(groupId);
                     }
 
@@ -140,9 +140,9 @@ namespace GarsaLix
             var allText = text.Text;
             for (int i = 0; i < allText.Length; i++)
             {
-                var chars = allText[i];
-                groupName += chars.ToString();
-                int asc = (int)chars;
+                var character = allText[i];
+                groupName += character.ToString();
+                int asc = (int)character;
                 if (LastHasSpace)
                 {
                     if (LastBaseLine == "Baseline" && text.Baseline == "Superscript")
@@ -241,19 +241,19 @@ namespace GarsaLix
                     }
                     if (acObjId.ObjectClass == acBlkRefClass)
                     {
-                        using (BlockReference teste1 = transaction.GetObject(acObjId, OpenMode.ForRead) as BlockReference)
+                        using (BlockReference marker = transaction.GetObject(acObjId, OpenMode.ForRead) as BlockReference)
                         {
-                            if (teste1.Name == "Password")
+                            if (marker.Name == "Password")
                             {
                                 if (GoBack)
                                 {
-                                    TextPoint = new Point3d((baseline == "Superscript" || baseline == "Subscript") ? TextPoint.X - ((teste1.Position.X) * blockScale * 0.5) : TextPoint.X - ((teste1.Position.X) * blockScale), TextPoint.Y, TextPoint.Z);
+                                    TextPoint = new Point3d((baseline == "Superscript" || baseline == "Subscript") ? TextPoint.X - ((marker.Position.X) * blockScale * 0.5) : TextPoint.X - ((marker.Position.X) * blockScale), TextPoint.Y, TextPoint.Z);
                                     GoBack = false;
                                 }
                             }
-                            else if (teste1.Name == "Password_02")
+                            else if (marker.Name == "Password_02")
                             {
-                                LastEndX = teste1.Position.X * blockScale;
+                                LastEndX = marker.Position.X * blockScale;
                             }
                         }
                     }
@@ -280,8 +280,8 @@ namespace GarsaLix
 
                     foreach (ObjectId id in acBlkTblRec)
                     {
-                        Entity ide = (Entity)transaction.GetObject(id, OpenMode.ForRead);
-                        if (ide is AttributeDefinition ad)
+                        Entity entity = (Entity)transaction.GetObject(id, OpenMode.ForRead);
+                        if (entity is AttributeDefinition ad)
                         {
                             using (atr = new AttributeReference())
                             {

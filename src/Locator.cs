@@ -43,9 +43,9 @@ namespace GarsaLix
 			{
 				try
 				{
-					string txt = args.Name.Substring(0, index);
+					string simpleName = args.Name.Substring(0, index);
 					string path = string.Empty;
-					path = _path + "\\" + txt + ".dll";
+					path = _path + "\\" + simpleName + ".dll";
 					if (File.Exists(path))
 						return Assembly.LoadFrom(path);
 				}

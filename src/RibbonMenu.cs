@@ -59,26 +59,26 @@ namespace GarsaLix
 
       private static RibbonPanel AddButton()
       {
-        RibbonPanelSource questionRac = new RibbonPanelSource
+        RibbonPanelSource panelSource = new RibbonPanelSource
         {
           Title = "Northwind Estradas",
         };
 
-        RibbonPanel myPanel = new RibbonPanel
+        RibbonPanel panel = new RibbonPanel
         {
-          Source = questionRac,
+          Source = panelSource,
         };
 
-        RibbonButton DialogLauncher = new RibbonButton
+        RibbonButton dialogLauncher = new RibbonButton
         {
           Name = "Fontes IP",
         };
 
-        questionRac.DialogLauncher = DialogLauncher;
+        panelSource.DialogLauncher = dialogLauncher;
 
         // The trailing space in CommandParameter acts as Enter on the command line, so the command
         // runs instead of waiting for input.
-        RibbonButton Button1 = new RibbonButton
+        RibbonButton fontesButton = new RibbonButton
         {
           Name = "Fontes IP",
           ShowText = true,
@@ -92,9 +92,9 @@ namespace GarsaLix
           CommandParameter = "showPallete "
         };
 
-        questionRac.Items.Add(Button1);
+        panelSource.Items.Add(fontesButton);
 
-        return myPanel;
+        return panel;
       }
     }
 

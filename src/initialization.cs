@@ -35,12 +35,12 @@ namespace GarsaLix
                 {
                     try
                     {
-                        FolderBrowserDialog path = new FolderBrowserDialog();
+                        FolderBrowserDialog folderDialog = new FolderBrowserDialog();
 
-                        DialogResult result = path.ShowDialog();
+                        DialogResult result = folderDialog.ShowDialog();
                         if (result == DialogResult.OK)
                         {
-                            string Store_file = path.SelectedPath.ToString() + "\\FontesTipoSinalizacaoUpdate.msi";
+                            string Store_file = folderDialog.SelectedPath.ToString() + "\\FontesTipoSinalizacaoUpdate.msi";
                             if (System.IO.File.Exists(Store_file))
                             {
                                 System.IO.File.Delete(Store_file);
