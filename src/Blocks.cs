@@ -142,7 +142,7 @@ namespace GarsaLix
             {
                 var character = allText[i];
                 groupName += character.ToString();
-                int asc = (int)character;
+                int asc = character;
                 if (LastHasSpace)
                 {
                     if (LastBaseLine == "Baseline" && text.Baseline == "Superscript")
@@ -276,14 +276,12 @@ namespace GarsaLix
                     BlocksIds.Add(blockId);
                     transaction.AddNewlyCreatedDBObject(acBlkRef, true);
 
-                    AttributeReference atr = null;
-
                     foreach (ObjectId id in acBlkTblRec)
                     {
                         Entity entity = (Entity)transaction.GetObject(id, OpenMode.ForRead);
                         if (entity is AttributeDefinition ad)
                         {
-                            using (atr = new AttributeReference())
+                            using (AttributeReference atr = new AttributeReference())
                             {
                                 atr.SetAttributeFromBlock(ad, acBlkRef.BlockTransform);
                                 if (atr.Tag == "W")
@@ -380,15 +378,13 @@ namespace GarsaLix
                                  + filename + ".DWG";
             try
             {
-                var obj = GarsaLix.Properties.Resources.ResourceManager.GetObject(filename); // obter o ficheiro do resources
-
-                byte[] obj1 = (byte[])obj;
+                byte[] fileBytes = (byte[])GarsaLix.Properties.Resources.ResourceManager.GetObject(filename); // obter o ficheiro do resources
 
                 if (File.Exists(templatePath)) File.Delete(templatePath);
 
                 using (var fileStream = new FileStream(templatePath, FileMode.Create, FileAccess.Write))
                 {
-                    fileStream.Write(obj1, 0, obj1.Length);
+                    fileStream.Write(fileBytes, 0, fileBytes.Length);
                     fileStream.Close();
                 }
                 return templatePath;

@@ -44,8 +44,7 @@ namespace GarsaLix
 				try
 				{
 					string simpleName = args.Name.Substring(0, index);
-					string path = string.Empty;
-					path = _path + "\\" + simpleName + ".dll";
+					string path = _path + "\\" + simpleName + ".dll";
 					if (File.Exists(path))
 						return Assembly.LoadFrom(path);
 				}

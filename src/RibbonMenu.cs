@@ -116,7 +116,7 @@ namespace GarsaLix
           RibbonButton b = parameter as RibbonButton;
           Document doc = Application.DocumentManager.MdiActiveDocument;
           // Activates the document and echoes the command on the command line; with no drawing open, nothing is sent.
-          doc?.SendStringToExecute(((object)b.CommandParameter).ToString(), true, false, true);
+          doc?.SendStringToExecute(b.CommandParameter.ToString(), true, false, true);
         }
       }
     }

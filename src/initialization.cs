@@ -40,7 +40,7 @@ namespace GarsaLix
                         DialogResult result = folderDialog.ShowDialog();
                         if (result == DialogResult.OK)
                         {
-                            string Store_file = folderDialog.SelectedPath.ToString() + "\\FontesTipoSinalizacaoUpdate.msi";
+                            string Store_file = folderDialog.SelectedPath + "\\FontesTipoSinalizacaoUpdate.msi";
                             if (System.IO.File.Exists(Store_file))
                             {
                                 System.IO.File.Delete(Store_file);
@@ -105,7 +105,7 @@ namespace GarsaLix
                 palette.Name = "Sinalização Rodoviária";
                 palette.MinimumSize = new Size(545, 530);
                 palette.Size = new Size(545, 530);
-                palette.DockEnabled = (DockSides)((int)DockSides.Left + (int)DockSides.Right + (int)DockSides.Top + (int)DockSides.Bottom);
+                palette.DockEnabled = DockSides.Left | DockSides.Right | DockSides.Top | DockSides.Bottom;
                 ElementHost host = new ElementHost();
                 host.AutoSize = true;
                 host.Dock = DockStyle.Fill;
